@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+using System.IO;
+using System.Diagnostics;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using Microsoft.Win32;
+
+namespace Register
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            //
+            // Initial Registry Keys
+            //
+            bool regCreated = CreateInitialRegistryKeys();
+
+            //
+            // Register COM DLLs
+            //
+            Assembly assembly = Assembly.GetEntryAssembly();
+            string assemblyPath = Path.GetDirectoryName(assembly.Location);
+
+            string str = "";
+            Process process = new Process();
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
+            str = "\"" +
+                assemblyPath +
+                "\\ZenvoRix.InstallKey.Common.dll \"  /tlb:";
+            str +=
+            "\"" + assemblyPath + "\\ZenvoRix.InstallKey.Common.tlb\" /codebase";
+            process.StartInfo.Arguments = str;
+            process.Start();
+
+            process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
+            str = "\"" +
+                assemblyPath + 
+                "\\ZenvoRix.InstallKey.ClientSide.dll \" /tlb:";
+            str +=
+            "\"" + assemblyPath + "\\ZenvoRix.InstallKey.ClientSide.tlb\" /codebase";
+            process.StartInfo.Arguments = str;
+            process.Start();
+
+          process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
+            str = " /u \"" + assemblyPath + "\\UtilityLib.dll \"";
+            process.StartInfo.Arguments = str;
+            process.Start();
+            process.WaitForExit();
+
+          process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
+            str = "\"" + assemblyPath + "\\UtilityLib.dll \"   /tlb:";
+		str = str + "\"" + assemblyPath + "\\UtilityLib.tlb\"    /codebase";
+            process.StartInfo.Arguments = str;
+            process.Start();
+
+
+	}
+
+        private static bool CreateInitialRegistryKeys()
+        {
+            bool isSuccess = false;
+            RegistryKey regKey = Registry.LocalMachine;
+
+            string subkey = "users";
+            RegistrySecurity rs = new RegistrySecurity();
+
+            RegistryAccessRule rule2 = new RegistryAccessRule(subkey, RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
+            rs.AddAccessRule(rule2);
+
+            RegistryKey k1 = regKey.CreateSubKey("SOFTWARE\\DallaFen\\DallaFen\\Settings", RegistryKeyPermissionCheck.ReadWriteSubTree, rs);
+
+            if (k1 != null)
+            {
+                k1.SetValue("ConnectionNum", 0);
+                k1.SetValue("ICSChecked", 0);
+                k1.SetValue("Debug", 0);
+                k1.SetValue("StartAtStartup", 0);
+                k1.SetValue("StopOnClose", 0);
+                k1.SetValue("Expired", 0);
+                k1.SetValue("Licensed", 0);
+                k1.SetValue("Trial", 0);
+                k1.SetValue("NewInstall", 0);
+
+                isSuccess = true;
+
+                Console.WriteLine("Registry Creation Successful");
+            }
+            else
+            {
+                Console.WriteLine("Registry Creation NOT Successful!!!!");
+
+            }
+
+            return isSuccess;
+
+        }
+
+    }
+}
