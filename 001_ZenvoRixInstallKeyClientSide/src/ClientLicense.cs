@@ -18,7 +18,7 @@ namespace ZenvoRix.InstallKey.ClientSide
     /// Licence client for one keyset. The constructor rejects a password or keyset name that
     /// doesn't match the validation code. The surety is loaded lazily and cached in _surety.
     /// </summary>
-    public class ClientLicense
+    public class ClientLicense : IClientLicense
     {
 		#region Private Members
         private string _validatorUrl;
@@ -504,6 +504,15 @@ namespace ZenvoRix.InstallKey.ClientSide
 
                 return true;
 			}
+		}
+
+
+		/// <summary>
+		/// IClientLicense's answer: the same as IsLicensed.
+		/// </summary>
+		public bool GetIsLicensed()
+		{
+			return IsLicensed;
 		}
 
 

@@ -4,10 +4,10 @@ using System.IO;
 namespace ZenvoRix.InstallKey.ClientSide
 {
     /// <summary>
-    /// Keeps the surety in a plain file: the path set via FilePath, or SuretyFileName when that is
+    /// Keeps the surety in a plain file: the path set via FilePath, or GetSuretyFilename() when that is
     /// null.
     /// </summary>
-    public class FileSuretyStorage : StreamSuretyStorage
+    public class FileSuretyStorage : SuretyStorageStream
     {
         private string _filePath;
 
@@ -26,7 +26,7 @@ namespace ZenvoRix.InstallKey.ClientSide
 
         protected override void OnPersistSurety(string surety) {
             FileStream file = null;
-            String filePath = FilePath ?? SuretyFileName;
+            String filePath = FilePath ?? GetSuretyFilename();
 
             try {
                 // FileMode.Create overwrites any earlier surety, so only the latest one is kept.
@@ -44,7 +44,7 @@ namespace ZenvoRix.InstallKey.ClientSide
         }
 
         protected override String OnRestoreSurety() {
-            String filePath = FilePath ?? SuretyFileName;
+            String filePath = FilePath ?? GetSuretyFilename();
             String surety;
             FileStream file = null;
 

@@ -9,7 +9,7 @@ namespace ZenvoRix.InstallKey.ClientSide
     /// Keeps the surety in isolated storage: a caller-supplied StorageFile, or else the
     /// machine-wide store for the domain.
     /// </summary>
-    public class IsolatedSuretyStorage : StreamSuretyStorage
+    public class IsolatedSuretyStorage : SuretyStorageStream
     {
         private string _filePath;
         private IsolatedStorageFile _storageFile;
@@ -30,7 +30,7 @@ namespace ZenvoRix.InstallKey.ClientSide
         }
 
         private String GetFilePath() {
-            return FilePath ?? SuretyFileName;
+            return FilePath ?? GetSuretyFilename();
         }
 
         protected override void OnPersistSurety(string surety) {

@@ -64,7 +64,7 @@ namespace Register
             bool isSuccess = false;
             RegistryKey regKey = Registry.LocalMachine;
 
-            string subkey = "users";
+            string subkey = "BUILTIN\\Users";
             RegistrySecurity rs = new RegistrySecurity();
 
             RegistryAccessRule rule2 = new RegistryAccessRule(subkey, RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
