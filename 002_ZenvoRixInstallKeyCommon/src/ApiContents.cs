@@ -24,21 +24,25 @@ namespace ZenvoRix.InstallKey.Common
         public Version Version { get; set; }
     }
 
+    /// <summary>
+    /// A read of one page of rows: the filters and sorts that select it, and the rows that come
+    /// back.
+    /// </summary>
     [DataContract]
-    public class ReadKeysetsContent : ApiTransferObject
+    public abstract class ReadContent<TFilter, TSort, TRow> : ApiTransferObject
     {
-        public ReadKeysetsContent()
+        protected ReadContent()
         {
-            Filters = new List<KeysetFilter>();
-            Sorts = new List<KeysetSort>();
-            Keysets = new List<ApiKeyset>();
+            Filters = new List<TFilter>();
+            Sorts = new List<TSort>();
+            Rows = new List<TRow>();
         }
 
         [DataMember]
-        public List<KeysetFilter> Filters { get; private set; }
+        public List<TFilter> Filters { get; private set; }
 
         [DataMember]
-        public List<KeysetSort> Sorts { get; private set; }
+        public List<TSort> Sorts { get; private set; }
 
         [DataMember]
         public int Skip { get; set; }
@@ -50,22 +54,39 @@ namespace ZenvoRix.InstallKey.Common
         public bool ReturnProperties { get; set; }
 
         [DataMember]
-        public List<ApiKeyset> Keysets { get; private set; }
+        protected List<TRow> Rows { get; private set; }
     }
 
+    /// <summary>
+    /// A count of the rows that the filters select.
+    /// </summary>
     [DataContract]
-    public class ReadKeysetsCountContent : ApiTransferObject
+    public abstract class CountContent<TFilter> : ApiTransferObject
     {
-        public ReadKeysetsCountContent()
+        protected CountContent()
         {
-            Filters = new List<KeysetFilter>();
+            Filters = new List<TFilter>();
         }
 
         [DataMember]
-        public List<KeysetFilter> Filters { get; private set; }
+        public List<TFilter> Filters { get; private set; }
 
         [DataMember]
         public int Count { get; set; }
+    }
+
+    [DataContract]
+    public class ReadKeysetsContent : ReadContent<KeysetFilter, KeysetSort, ApiKeyset>
+    {
+        public List<ApiKeyset> Keysets
+        {
+            get { return Rows; }
+        }
+    }
+
+    [DataContract]
+    public class ReadKeysetsCountContent : CountContent<KeysetFilter>
+    {
     }
 
     [DataContract]
@@ -125,46 +146,16 @@ namespace ZenvoRix.InstallKey.Common
     }
 
     [DataContract]
-    public class ReadSureKeysContent : ApiTransferObject
+    public class ReadSureKeysContent : ReadContent<SureKeyFilter, SureKeySort, ApiSureKey>
     {
-        public ReadSureKeysContent()
+        public List<ApiSureKey> SureKeys
         {
-            Filters = new List<SureKeyFilter>();
-            Sorts = new List<SureKeySort>();
-            SureKeys = new List<ApiSureKey>();
+            get { return Rows; }
         }
-
-        [DataMember]
-        public List<SureKeyFilter> Filters { get; private set; }
-
-        [DataMember]
-        public List<SureKeySort> Sorts { get; private set; }
-
-        [DataMember]
-        public int Skip { get; set; }
-
-        [DataMember]
-        public int Limit { get; set; }
-
-        [DataMember]
-        public bool ReturnProperties { get; set; }
-
-        [DataMember]
-        public List<ApiSureKey> SureKeys { get; private set; }
     }
 
     [DataContract]
-    public class ReadSureKeysCountContent : ApiTransferObject
+    public class ReadSureKeysCountContent : CountContent<SureKeyFilter>
     {
-        public ReadSureKeysCountContent()
-        {
-            Filters = new List<SureKeyFilter>();
-        }
-
-        [DataMember]
-        public List<SureKeyFilter> Filters { get; private set; }
-
-        [DataMember]
-        public int Count { get; set; }
     }
 }

@@ -3,12 +3,12 @@ using System.Runtime.Serialization;
 namespace ZenvoRix.InstallKey.Common
 {
     /// <summary>
-    /// Selects keysets whose field compares with the value as the filter type says.
+    /// Selects the rows whose field compares with the value as the filter type says.
     /// </summary>
     [DataContract]
-    public class KeysetFilter
+    public abstract class ApiFilter<TField>
     {
-        public KeysetFilter(EnumServerKeysetField filterOn, EnumServerFilterType filterType, object filterValue)
+        protected ApiFilter(TField filterOn, EnumServerFilterType filterType, object filterValue)
         {
             FilterOn = filterOn;
             FilterType = filterType;
@@ -16,55 +16,53 @@ namespace ZenvoRix.InstallKey.Common
         }
 
         [DataMember]
-        public EnumServerKeysetField FilterOn { get; set; }
+        public TField FilterOn { get; set; }
 
         [DataMember]
         public EnumServerFilterType FilterType { get; set; }
 
         [DataMember]
         public object FilterValue { get; set; }
+    }
+
+    [DataContract]
+    public class KeysetFilter : ApiFilter<EnumServerKeysetField>
+    {
+        public KeysetFilter(EnumServerKeysetField filterOn, EnumServerFilterType filterType, object filterValue)
+            : base(filterOn, filterType, filterValue)
+        {
+        }
+    }
+
+    [DataContract]
+    public class SureKeyFilter : ApiFilter<EnumServerSureKeyField>
+    {
+        public SureKeyFilter(EnumServerSureKeyField filterOn, EnumServerFilterType filterType, object filterValue)
+            : base(filterOn, filterType, filterValue)
+        {
+        }
     }
 
     /// <summary>
-    /// Selects licence keys whose field compares with the value as the filter type says.
+    /// Orders the rows by the field.
     /// </summary>
     [DataContract]
-    public class SureKeyFilter
-    {
-        public SureKeyFilter(EnumServerSureKeyField filterOn, EnumServerFilterType filterType, object filterValue)
-        {
-            FilterOn = filterOn;
-            FilterType = filterType;
-            FilterValue = filterValue;
-        }
-
-        [DataMember]
-        public EnumServerSureKeyField FilterOn { get; set; }
-
-        [DataMember]
-        public EnumServerFilterType FilterType { get; set; }
-
-        [DataMember]
-        public object FilterValue { get; set; }
-    }
-
-    [DataContract]
-    public class KeysetSort
+    public abstract class ApiSort<TField>
     {
         [DataMember]
-        public EnumServerKeysetField SortOn { get; set; }
+        public TField SortOn { get; set; }
 
         [DataMember]
         public bool Descending { get; set; }
     }
 
     [DataContract]
-    public class SureKeySort
+    public class KeysetSort : ApiSort<EnumServerKeysetField>
     {
-        [DataMember]
-        public EnumServerSureKeyField SortOn { get; set; }
+    }
 
-        [DataMember]
-        public bool Descending { get; set; }
+    [DataContract]
+    public class SureKeySort : ApiSort<EnumServerSureKeyField>
+    {
     }
 }
