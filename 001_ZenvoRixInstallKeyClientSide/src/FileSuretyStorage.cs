@@ -4,8 +4,8 @@ using System.IO;
 namespace ZenvoRix.InstallKey.ClientSide
 {
     /// <summary>
-    /// Keeps the surety in a plain file: the path set via FilePath, or GetSuretyFilename() when that is
-    /// null.
+    /// Keeps the surety in a plain file: the path set via FilePath, or GetSuretyFilename() when
+    /// that is null.
     /// </summary>
     public class FileSuretyStorage : SuretyStorageStream
     {

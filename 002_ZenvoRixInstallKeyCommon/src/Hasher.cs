@@ -38,10 +38,11 @@ namespace ZenvoRix.InstallKey.Common
         {
             byte[] stored = Convert.FromBase64String(hashWithSalt);
             byte[] salt = new byte[SaltLength];
-            Buffer.BlockCopy(stored, 0, salt, 0, Math.Min(SaltLength, stored.Length));
+            if (stored.Length > SaltLength)
+                Buffer.BlockCopy(stored, 0, salt, 0, SaltLength);
             byte[] hash = Hash(salt, plainText);
             if (stored.Length != SaltLength + hash.Length)
-                throw new FormatException("The text is not a salted hash");
+                throw new FormatException("The text is not a salted hash of this size");
 
             for (int i = 0; i < hash.Length; i++)
                 if (hash[i] != stored[SaltLength + i])
