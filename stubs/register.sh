@@ -5,7 +5,7 @@
 # Both are laid out in a scratch working directory, which is removed afterwards.
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
-register=${1:-$root/003_Register/bin/Debug/net48/Register.exe}
+register=${1:-$root/Register/bin/Debug/net48/Register.exe}
 scratch=$(mktemp -d)
 trap 'rm -rf "$scratch"' EXIT
 mkdir -p "$scratch/C:/Windows/Microsoft.NET/Framework/v2.0.50727"
