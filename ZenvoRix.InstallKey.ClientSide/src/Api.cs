@@ -50,15 +50,15 @@ namespace ZenvoRix.InstallKey.ClientSide
             _password = password;
             _apiKey = apiKey;
 
-            var b = new BasicHttpBinding();
+            var binding = new BasicHttpBinding();
             if (serviceUri.Scheme.ToLowerInvariant() == "https")
             {
-                b.Security.Mode = BasicHttpSecurityMode.Transport;
+                binding.Security.Mode = BasicHttpSecurityMode.Transport;
                 // Transport security here only encrypts the channel. Callers are authenticated by
                 // the countersign inside each request, not by HTTP credentials.
-                b.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
+                binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
             }
-            _binding = b;
+            _binding = binding;
             // Ten minutes, so that large reads are not cut off by the shorter default send
             // timeout.
             _binding.SendTimeout = new TimeSpan(0, 10, 0);
@@ -138,20 +138,18 @@ namespace ZenvoRix.InstallKey.ClientSide
           var crypter = new Crypter(_apiKey, _loginName);
           content.Countersign = crypter.Encrypt(_password);
 
-          var xmlHelper = new TransferObjectSerializer<T>(_apiKey);
+          var serializer = new TransferObjectSerializer<T>(_apiKey);
 
             var request = new ApiProcessorRequest();
             request.RequestName = requestName;
-            request.RequestContent = xmlHelper.Serialize(content);
+            request.RequestContent = serializer.Serialize(content);
             // Sends the version of this client assembly so the server knows which protocol to
             // expect.
             request.RequestVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
             ApiProcessorResponse response = SendProcessRequest(request);
 
-            var c = xmlHelper.Deserialize(response.ResponseContent);
-            // The cast cannot fail, because the serializer is typed to T.
-            return (T)c;
+            return serializer.Deserialize(response.ResponseContent);
 
         }
 
@@ -499,7 +497,7 @@ namespace ZenvoRix.InstallKey.ClientSide
                 }
             }
             content.Skip = skip;
-            content.Limit = limit; ;
+            content.Limit = limit;
 
             content = SendApiRequest("ReadSureKeys", content);
             return content.SureKeys;
