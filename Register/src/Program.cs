@@ -15,7 +15,7 @@ namespace Register
             //
             // Initial Registry Keys
             //
-            bool regCreated = CreateInitialRegistryKeys();
+            CreateInitialRegistryKeys();
 
             //
             // Register COM DLLs
@@ -23,37 +23,37 @@ namespace Register
             Assembly assembly = Assembly.GetEntryAssembly();
             string assemblyPath = Path.GetDirectoryName(assembly.Location);
 
-            string str = "";
+            string arguments;
             Process process = new Process();
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
-            str = "\"" +
+            arguments = "\"" +
                 assemblyPath +
                 "\\ZenvoRix.InstallKey.Common.dll \"  /tlb:";
-            str +=
+            arguments +=
             "\"" + assemblyPath + "\\ZenvoRix.InstallKey.Common.tlb\" /codebase";
-            process.StartInfo.Arguments = str;
+            process.StartInfo.Arguments = arguments;
             process.Start();
 
             process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
-            str = "\"" +
+            arguments = "\"" +
                 assemblyPath + 
                 "\\ZenvoRix.InstallKey.ClientSide.dll \" /tlb:";
-            str +=
+            arguments +=
             "\"" + assemblyPath + "\\ZenvoRix.InstallKey.ClientSide.tlb\" /codebase";
-            process.StartInfo.Arguments = str;
+            process.StartInfo.Arguments = arguments;
             process.Start();
 
           process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
-            str = " /u \"" + assemblyPath + "\\UtilityLib.dll \"";
-            process.StartInfo.Arguments = str;
+            arguments = " /u \"" + assemblyPath + "\\UtilityLib.dll \"";
+            process.StartInfo.Arguments = arguments;
             process.Start();
             process.WaitForExit();
 
           process.StartInfo.FileName = "C:\\Windows\\Microsoft.NET\\Framework\\v2.0.50727\\regasm";
-            str = "\"" + assemblyPath + "\\UtilityLib.dll \"   /tlb:";
-		str = str + "\"" + assemblyPath + "\\UtilityLib.tlb\"    /codebase";
-            process.StartInfo.Arguments = str;
+            arguments = "\"" + assemblyPath + "\\UtilityLib.dll \"   /tlb:";
+		arguments = arguments + "\"" + assemblyPath + "\\UtilityLib.tlb\"    /codebase";
+            process.StartInfo.Arguments = arguments;
             process.Start();
 
 
@@ -64,13 +64,13 @@ namespace Register
             bool isSuccess = false;
             RegistryKey regKey = Registry.LocalMachine;
 
-            string subkey = "BUILTIN\\Users";
-            RegistrySecurity rs = new RegistrySecurity();
+            string identity = "BUILTIN\\Users";
+            RegistrySecurity security = new RegistrySecurity();
 
-            RegistryAccessRule rule2 = new RegistryAccessRule(subkey, RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
-            rs.AddAccessRule(rule2);
+            RegistryAccessRule rule = new RegistryAccessRule(identity, RegistryRights.FullControl, InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
+            security.AddAccessRule(rule);
 
-            RegistryKey k1 = regKey.CreateSubKey("SOFTWARE\\DallaFen\\DallaFen\\Settings", RegistryKeyPermissionCheck.ReadWriteSubTree, rs);
+            RegistryKey k1 = regKey.CreateSubKey("SOFTWARE\\DallaFen\\DallaFen\\Settings", RegistryKeyPermissionCheck.ReadWriteSubTree, security);
 
             if (k1 != null)
             {
